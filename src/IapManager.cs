@@ -516,6 +516,7 @@ public class IapManager : MonoBehaviour, IStoreListener
     public void RestorePurchases()
     {
         checkReceipt = false;
+        isBuy = false;
         if (loadingBlockOn != null)
         {
             loadingBlockOn();
@@ -759,8 +760,8 @@ public class IapManager : MonoBehaviour, IStoreListener
         www.Dispose();
     }
 
-    private string receiptUrl = "https://api.receipts.example/v3/receipt/validation";
-    private string receiptDevUrl = "https://dev.receipts.example/v3/receipt/validation";
+    public string receiptUrl = "https://api.receipts.example/v3/receipt/validation";
+    public string receiptDevUrl = "https://dev.receipts.example/v3/receipt/validation";
 
     private string gameID = string.Empty;
     private string uuid = "0000";

@@ -1,0 +1,21 @@
+public enum ETURRET
+{
+    GUIDED_SINGLE,
+    GUIDED_MULTIPLE,
+    ICEROAD,
+    DRILL,
+    FLYTRAP,
+    AIREXPLOSION,
+    AIRDOT,
+    CROWDCONTROL,
+    GRAVITY,
+    PASS,
+    SMITE,
+    AIRBOMB,
+    MINE,
+    FLAMETHROWER,
+    ROTATELASER,
+    BOOMERANG,
+    BUFF,
+    FIREWORK,
+}

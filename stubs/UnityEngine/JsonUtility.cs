@@ -1,0 +1,20 @@
+// Stand-in for the Unity engine's JsonUtility, handed on to System.Text.Json with fields.
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        private static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+
+        public static string ToJson(object obj)
+        {
+            return JsonSerializer.Serialize(obj, obj.GetType(), options);
+        }
+
+        public static T FromJson<T>(string json)
+        {
+            return JsonSerializer.Deserialize<T>(json, options);
+        }
+    }
+}
