@@ -45,30 +45,22 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ProductUnavailable,
-        PaymentDeclined,
-        UserCancelled,
-        Unknown
+        PaymentDeclined
     }
 
     public static class GooglePlay

@@ -20,7 +20,6 @@ namespace UnityEngine
         OSXPlayer,
         WindowsPlayer,
         IPhonePlayer,
-        Android,
         LinuxPlayer
     }
 
