@@ -1,6 +1,8 @@
 using System;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -285,5 +287,16 @@ public class IapManagerTests : IDisposable
 
         Assert.Contains("Receipt validation No Response.", log.ToString());
         Assert.True(Saved().isRemoveAds);
+
+        var silent = new TcpListener(IPAddress.Loopback, 0); // takes the request, never answers
+        silent.Start();
+        scene.iap.receiptUrl = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/";
+        var clock = Stopwatch.StartNew();
+        scene.iap.BuyCoinx2();
+        silent.Stop();
+
+        Assert.Contains("Receipt request time expired", log.ToString());
+        Assert.True(clock.Elapsed.TotalSeconds >= 10);
+        Assert.True(Saved().isCoin2Multi);
     }
 }

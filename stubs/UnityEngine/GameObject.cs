@@ -115,10 +115,10 @@ namespace UnityEngine
 
     public static class Time
     {
-        // One frame at 60 frames a second.
+        // One frame at 50 frames a second.
         public static float deltaTime
         {
-            get { return 1f / 60f; }
+            get { return 0.02f; }
         }
     }
 }
