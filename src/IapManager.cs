@@ -298,7 +298,7 @@ public class IapManager : MonoBehaviour, IStoreListener
 
     private bool IsInitialized()
     {
-        Debug.Log("m_StoreExtensionProvider : " + (m_StoreController != null));
+        Debug.Log("m_StoreController : " + (m_StoreController != null));
         Debug.Log("m_StoreExtensionProvider : " + (m_StoreExtensionProvider != null));
 
         // Only say we are initialized if both the Purchasing references are set.

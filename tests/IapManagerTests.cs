@@ -69,6 +69,7 @@ public class IapManagerTests : IDisposable
     {
         scene.Start();
 
+        Assert.Contains("m_StoreController : False", log.ToString());
         ProductCollection products = StoreStandIn.Current.products;
         Assert.Equal(43, products.all.Length);
         Assert.Equal("YOUR_GOOGLE_PLAY_LICENSE_KEY", StoreStandIn.Current.publicKey);
