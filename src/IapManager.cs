@@ -811,8 +811,8 @@ public class IapManager : MonoBehaviour, IStoreListener
 
     void handlePurchaseSuccess(PurchaseEventArgs args)
     {
-        int upgrade1staySize = 5;
-        int upgrade2staySize = 5;
+        int upgrade1LevelUps = 5;
+        int upgrade2LevelUps = 5;
         if (String.Equals(args.purchasedProduct.definition.id, inapp_coinx2, StringComparison.Ordinal))
         {
             PlayerInfo.Instance.BuyCoin2Multi();
@@ -1426,7 +1426,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_guided_single, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.GUIDED_SINGLE);
             }
@@ -1456,7 +1456,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_guided_multi, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.GUIDED_MULTIPLE);
             }
@@ -1486,7 +1486,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_slow, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.ICEROAD);
             }
@@ -1516,7 +1516,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_drill, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.DRILL);
             }
@@ -1546,7 +1546,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_flytrap, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.FLYTRAP);
             }
@@ -1576,7 +1576,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_airexplosion, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.AIREXPLOSION);
             }
@@ -1606,7 +1606,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_airdot, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.AIRDOT);
             }
@@ -1636,7 +1636,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_crowdcontrol, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.CROWDCONTROL);
             }
@@ -1666,7 +1666,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_gravity, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.GRAVITY);
             }
@@ -1695,7 +1695,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         }
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_ghost, StringComparison.Ordinal))
         {
-            for (int i = 0; i < upgrade2staySize; i++)
+            for (int i = 0; i < upgrade2LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.PASS);
             }
@@ -1724,7 +1724,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         }
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_smite, StringComparison.Ordinal))
         {
-            for (int i = 0; i < upgrade2staySize; i++)
+            for (int i = 0; i < upgrade2LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.SMITE);
             }
@@ -1754,7 +1754,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_airbomb, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade2staySize; i++)
+            for (int i = 0; i < upgrade2LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.AIRBOMB);
             }
@@ -1784,7 +1784,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_mine, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.MINE);
             }
@@ -1814,7 +1814,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_flamethrower, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.FLAMETHROWER);
             }
@@ -1846,7 +1846,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_podlaser, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.ROTATELASER);
             }
@@ -1876,7 +1876,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         }
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_pendulum, StringComparison.Ordinal))
         {
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.BOOMERANG);
             }
@@ -1906,7 +1906,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_buff, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.BUFF);
             }
@@ -1936,7 +1936,7 @@ public class IapManager : MonoBehaviour, IStoreListener
         else if (String.Equals(args.purchasedProduct.definition.id, inapp_upgrade_firework, StringComparison.Ordinal))
         {
 
-            for (int i = 0; i < upgrade1staySize; i++)
+            for (int i = 0; i < upgrade1LevelUps; i++)
             {
                 PlayerInfo.Instance.LevelUp(ETURRET.FIREWORK);
             }
